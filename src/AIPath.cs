@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TrackGenerator;
 using UnityEngine;
-using static TrackGenerator.HullGenerator;
+using TrackGenerator.HullGenerator;
 
 /// <summary>
 /// Builds a closed loop of points from the first node of each hull line of the generated track.

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using TrackGenerator;
 using UnityEngine;
-using static TrackGenerator.HullGenerator;
+using TrackGenerator.HullGenerator;
+using HullGenerator = TrackGenerator.HullGenerator;
 
 /// <summary>
 /// Places opponent cars along the hull lines, limits ambulances to the difficulty maximum, and
@@ -138,7 +139,7 @@ public class AiSpawnHelper
             var randomOffsetValue = UnityEngine.Random.value* offset;
             var side = (int)Mathf.Sign(UnityEngine.Random.value - 0.5f);
 
-            Vector2 spawnVec = l.Last().Pos + dir * (stepSize * i + (stepSize / 2)) + (side * randomOffsetValue * normalVec);
+            Vector2 spawnVec = l.First().Pos + dir * (stepSize * i + (stepSize / 2)) + (side * randomOffsetValue * normalVec);
 
             // Candidates closer than max(15, 50 / count) to the last accepted one are dropped, so
             // a line can yield fewer cars than count.

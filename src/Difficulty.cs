@@ -44,6 +44,8 @@ public class Difficulty
             {DifProperty.PACKAGE_THROW_ANGLE , new List<int> {  5, 4, 3, 2, 1 } },
             {DifProperty.PACKAGE_THROW_STRENGTH , new List<float> { 0, 0.4f, 0.6f, 0.8f, 1f } },
             {DifProperty.ENEMY_TOUGHNESS , new List<float> { 1, 1.1f, 1.2f, 1.3f, 1.5f } },
+            {DifProperty.MAX_AI_CARS_PER_LINE , new List<int> { 1, 2, 2, 3, 3 } },
+            {DifProperty.MAX_AMBULANCE_COUNT , new List<int> { 1, 1, 2, 2, 3 } },
         };
 
         // Runs once, when the static singleton is created; a list that isn't five long throws

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TrackGeneration;
+using TrackGenerator;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,9 +31,9 @@ public class Score : MonoBehaviour
     /// </summary>
     private readonly Dictionary<string, int> multiplierMap = new Dictionary<string, int>()
     {
-        { Constants.Tags.Track, 1 },
-        { Constants.Tags.AICar, 3 },
-        { Constants.Tags.PlayerCar, 6 }
+        { Constants.Tags.border, 1 },
+        { Constants.Tags.aiCar, 3 },
+        { Constants.Tags.playerCar, 6 }
     };
 
     /// <summary>
