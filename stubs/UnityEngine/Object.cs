@@ -101,7 +101,7 @@ namespace UnityEngine
                 bool engine = type.Assembly == typeof(Object).Assembly;
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((field.Attributes & FieldAttributes.NotSerialized) != 0 || !(engine || field.IsPublic || field.IsDefined(typeof(SerializeField)))) continue;
+                    if (field.IsNotSerialized || !(engine || field.IsPublic || field.IsDefined(typeof(SerializeField)))) continue;
                     field.SetValue(target, Remap(field.GetValue(source), map));
                 }
             }

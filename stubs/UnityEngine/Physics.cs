@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's physics (colliders, Rigidbody, Physics.Raycast, trigger enter).
 // Not Unity and no physics engine: every collider is an oriented box, rays skip the collider they
-// start in, a trigger enters when two boxes begin to overlap, and a Rigidbody only integrates its
-// velocity (no gravity, no collisions).
+// start in, a trigger enters when two boxes begin to overlap, and a Rigidbody integrates its
+// velocity and gravity. Bodies don't collide; the one contact kept is that a falling body comes to
+// rest on the static collider it sank into during the step, so cars stand on the ground.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,7 +34,10 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        internal override (Vector3, Vector3) LocalBox => (Vector3.zero, Vector3.one / 2);
+        public Vector3 center = Vector3.zero;
+        public Vector3 size = Vector3.one;
+
+        internal override (Vector3, Vector3) LocalBox => (center, size / 2);
     }
 
     /// <summary>Upright, radius 0.5 and height 2, as on a Cylinder primitive.</summary>
@@ -68,6 +72,8 @@ namespace UnityEngine
         public float[] extents;
 
         public float Radius => (float)Math.Sqrt(extents.Sum(e => e * e));
+        public float Bottom => center.y - Project(Vector3.up);
+        public float Top => center.y + Project(Vector3.up);
 
         /// <summary>Separating axis test of two oriented boxes.</summary>
         public bool Overlaps(Box o)
@@ -110,7 +116,7 @@ namespace UnityEngine
                 float t1 = (-extents[i] - o) / dir, t2 = (extents[i] - o) / dir;
                 tMin = Math.Max(tMin, Math.Min(t1, t2));
                 tMax = Math.Min(tMax, Math.Max(t1, t2));
-                if (tMin > tMax) return null;
+                if (!(tMin <= tMax)) return null;
             }
             return inside ? null : tMin;
         }
@@ -128,16 +134,45 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public float mass = 1;
+        public bool useGravity = true;
         private Vector3 force;
 
-        /// <summary>A force in the body's own space, turned into velocity at the next physics step.</summary>
-        public void AddRelativeForce(Vector3 relativeForce) { force += transform.rotation * relativeForce; }
-
-        internal void Integrate(float dt)
+        /// <summary>
+        /// A force in the body's own space, turned into velocity at the next physics step. Like
+        /// Unity, a force that is not a number is refused with an error.
+        /// </summary>
+        public void AddRelativeForce(Vector3 relativeForce)
         {
-            velocity += force / mass * dt;
+            if (float.IsNaN(relativeForce.x + relativeForce.y + relativeForce.z))
+            {
+                Debug.LogError($"Rigidbody.AddRelativeForce() : Input force is {relativeForce}");
+                return;
+            }
+            force += transform.rotation * relativeForce;
+        }
+
+        internal void Integrate(float dt, List<(Collider collider, Box box, Rigidbody body)> world)
+        {
+            velocity += (force / mass + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
             force = Vector3.zero;
             transform.position += velocity * dt;
+            if (velocity.y >= 0) return;
+
+            float lift = -1;
+            foreach (var own in gameObject.components.OfType<Collider>().Where(c => !c.isTrigger))
+            {
+                var box = own.WorldBox();
+                foreach (var (_, otherBox, _) in world.Where(w => w.body == null && !w.collider.isTrigger && w.box.Overlaps(box)))
+                {
+                    float sink = otherBox.Top - box.Bottom;
+                    if (sink >= 0 && sink <= -velocity.y * dt + 1e-4f) lift = Math.Max(lift, sink);
+                }
+            }
+            if (lift >= 0)
+            {
+                transform.position += new Vector3(0, lift, 0);
+                velocity.y = 0;
+            }
         }
     }
 
@@ -149,6 +184,8 @@ namespace UnityEngine
     {
         private static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         private static List<(Collider collider, Box box, Rigidbody body)> world;
+
+        public static Vector3 gravity => new Vector3(0, -9.81f, 0);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
@@ -171,8 +208,8 @@ namespace UnityEngine
         /// <summary>One fixed step: bodies move, then trigger pairs that began to overlap get OnTriggerEnter.</summary>
         internal static void Step(float dt)
         {
-            foreach (var body in UnityEngine.Object.FindObjectsOfType<Rigidbody>()) body.Integrate(dt);
-
+            world = Snapshot();
+            foreach (var body in UnityEngine.Object.FindObjectsOfType<Rigidbody>()) body.Integrate(dt, world);
             world = Snapshot();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < world.Count; i++)
