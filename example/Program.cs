@@ -45,21 +45,24 @@ public static class Program
         }
         ShowOpponents();
 
-        Say("Escape");
+        Say("the volume is set to -10 dB, as the options menu would; then Escape");
+        scene.mixer.SetFloat("volume", -10);
         EngineHost.PressKey(KeyCode.Escape);
         Drive(1, FollowTrack);
         Say("Escape");
         EngineHost.PressKey(KeyCode.Escape);
-        Drive(0.5f, FollowTrack);
+        EngineHost.Frame(1 / 60f);
+        ShowScreen();
         Say("Escape, then the Continue button");
         EngineHost.PressKey(KeyCode.Escape);
         EngineHost.Frame(1 / 60f);
+        ShowScreen();
         scene.ui.Continue();
-        Drive(0.5f, FollowTrack);
+        Drive(1, FollowTrack);
 
         Say("the Finished button");
         scene.ui.Finished();
-        Drive(0.5f, FollowTrack);
+        Drive(1, FollowTrack);
         Say("the Restart button");
         scene.ui.Restart();
         nextCorner.Clear();
@@ -69,9 +72,12 @@ public static class Program
         Drive(3, FollowTrack);
         ShowOpponents();
 
-        Say("the Menu button");
+        Say("Escape, then the Menu button");
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Frame(1 / 60f);
         scene.ui.LoadMenu();
         EngineHost.Frame(1 / 60f);
+        ShowScreen();
         Say($"scene asked for: {EngineHost.LoadedScene}, time scale {Time.timeScale}");
     }
 
@@ -155,7 +161,7 @@ public static class Program
     private static void ShowTrack()
     {
         var hull = scene.trackGenerator.GetHull();
-        Say($"track: seed {scene.trackGenerator.Seed}, hull of {hull.Count} lines, total length {hull.Sum(l => l.GetLength()):F0}");
+        Say($"track: seed {scene.trackGenerator.Seed?.ToString() ?? "none (random)"}, hull of {hull.Count} lines, total length {hull.Sum(l => l.GetLength()):F0}");
         foreach (var line in hull)
         {
             Say($"  hull line {line}, length {line.GetLength():F1}");
