@@ -122,7 +122,7 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
-    public enum KeyCode { None, Escape }
+    public enum KeyCode { Escape }
 
     /// <summary>Keys and axes as the host fed them for this frame.</summary>
     public static class Input

@@ -54,12 +54,6 @@ namespace UnityEngine
         /// <summary>The key reads as pressed down during the next frame.</summary>
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
 
-        /// <summary>Runs frames of 1/60 s for the given (unscaled) time.</summary>
-        public static void Run(float seconds)
-        {
-            for (int i = 0; i < (int)Math.Round(seconds * 60); i++) Frame(1 / 60f);
-        }
-
         /// <summary>One frame: Start where due, fixed steps with physics, Update, LateUpdate, then destruction.</summary>
         public static void Frame(float seconds)
         {

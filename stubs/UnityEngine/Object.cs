@@ -29,8 +29,6 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null, false, default, default);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false, default, default);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
@@ -128,7 +126,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
             EngineHost.objects.Where(go => go.activeInHierarchy && !go.destroyed)
-                .SelectMany(go => go.components.Prepend<Object>(go)).OfType<T>().Where(c => c).ToArray();
+                .SelectMany(go => go.components).OfType<T>().Where(c => c).ToArray();
     }
 
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
@@ -173,9 +171,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
 
-        public T GetComponentInChildren<T>() =>
-            GetComponent<T>() ?? transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(c => c != null);
-
         public static GameObject Find(string name) =>
             EngineHost.objects.FirstOrDefault(go => go.name == name && go.activeInHierarchy && !go.destroyed);
 
@@ -215,7 +210,6 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 
         public T GetComponentInParent<T>()
         {
