@@ -111,6 +111,7 @@ public class Score : MonoBehaviour
     {
         Eventbus.Instance.Unsuscribe(onPickUpCollected);
         Eventbus.Instance.Unsuscribe(onPointsStashed);
+        Destroy(textInstance);
     }
 
     private int IsInDrift() => 1;

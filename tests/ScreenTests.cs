@@ -61,6 +61,7 @@ public class ScreenTests
         Assert.NotNull(GameObject.FindGameObjectWithTag(Constants.Tags.track));
         Assert.All(play.Opponents, car => Assert.True(car.Play));
         Assert.Equal(new List<float> { 0, 0 }, play.scene.scoreManager.GetScores());
+        Assert.Equal(2, GameObject.FindGameObjectWithTag(Constants.Tags.carPointCanvas).transform.childCount);
         var car = play.Players[0];
         var position = car.transform.position;
         Play.Drive(car, 1, 0);
