@@ -90,15 +90,15 @@ public class AiSpawnHelper
 
     private int GenerateObjectIdToSpawn()
     {
-        // The int Range excludes its upper bound, so the last prefab is never picked here.
-        int aiIndexToSpawn = UnityEngine.Random.Range(0, aiCarPrefabs.Count - 1);
+        // The int Range excludes its upper bound, so Count lets every prefab be picked.
+        int aiIndexToSpawn = UnityEngine.Random.Range(0, aiCarPrefabs.Count);
         bool reachedAmbMax = spawnedAmbulanceCount >= Difficulty.Instance.getModifier(DifProperty.MAX_AMBULANCE_COUNT);
 
         if (reachedAmbMax)
         {
             while (aiIndexToSpawn == AMBULANCE_POSITION)
             {
-                aiIndexToSpawn = UnityEngine.Random.Range(0, aiCarPrefabs.Count - 1);
+                aiIndexToSpawn = UnityEngine.Random.Range(0, aiCarPrefabs.Count);
             }
         }
 

@@ -89,6 +89,7 @@ public class DropObstacleBehavior : MonoBehaviour
         // Atan only covers -π/2..π/2; adding π restores directions with negative x.
         if (cartCoords.x < 0)
             outPolar += Mathf.PI;
-        outElevation = Mathf.Asin(cartCoords.y / outRadius);
+        // A zero vector has no elevation; 0 keeps it from becoming 0/0.
+        outElevation = outRadius == 0 ? 0 : Mathf.Asin(cartCoords.y / outRadius);
     }
 }

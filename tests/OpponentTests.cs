@@ -145,6 +145,7 @@ public class OpponentTests
         var cars = spawner.GenerateSpawnPointsForAi(lines, null).ToList();
         Assert.True(cars.Count > 20);
         Assert.Equal(limit, cars.Count(car => car.name.StartsWith("Ambulance")));
+        Assert.Contains(cars, car => car.name.StartsWith("Truck"));
     }
 
     [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 /// <summary>
 /// The game as the example starts it, from an empty event bus. Disposing fails the test if a
-/// frame logged an exception.
+/// frame logged an exception or error.
 /// </summary>
 public sealed class Play : IDisposable
 {
@@ -29,7 +29,7 @@ public sealed class Play : IDisposable
 
     private void OnLog(string message, string stackTrace, LogType type)
     {
-        if (type == LogType.Exception) exceptions.Add(message + "\n" + stackTrace);
+        if (type == LogType.Exception || type == LogType.Error) exceptions.Add(message + "\n" + stackTrace);
     }
 
     public void Frames(int count)
