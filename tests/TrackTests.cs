@@ -44,7 +44,13 @@ public class TrackTests
         var first = Corners(generator);
         play.scene.ui.Restart();
         play.Frames(1);
-        Assert.NotEqual(first, Corners(generator));
+        var second = Corners(generator);
+        Assert.NotEqual(first, second);
+        // The seed drawn for an unseeded round rebuilds it.
+        generator.SetSeed((int)Play.Field(generator, "seed"));
+        generator.UseSeed(true);
+        generator.GenerateNewPath();
+        Assert.Equal(second, Corners(generator));
 
         // The good seeds other than 2712 are string hashes, which vary between processes, so a
         // picked seed's layout may be rejected and replaced by a fresh seed.
@@ -55,12 +61,13 @@ public class TrackTests
             return (int)Play.Field(generator, "seed");
         }), goodSeeds.Contains);
 
-        // The borders' lengths are summed over the ten passes of RemoveNotConnectedLines, so this
-        // asks for borders of about 450: many layouts fall short and are retried.
-        SceneBuilder.Set(generator, "minTrackLength", 4500f);
+        // Many layouts have borders shorter than 450 and are retried.
+        SceneBuilder.Set(generator, "minTrackLength", 450f);
         generator.GenerateNewPath();
         play.Frames(1);
-        Assert.True(((List<Line>)Play.Field(generator, "innerDone")).Sum(line => line.GetLength()) >= 4500);
+        var inner = (List<Line>)Play.Field(generator, "innerDone");
+        Assert.Equal(inner.Count, inner.Distinct().Count());
+        Assert.True(inner.Sum(line => line.GetLength()) >= 450);
         Assert.Single(GameObject.FindGameObjectsWithTag(Constants.Tags.track));
     }
 

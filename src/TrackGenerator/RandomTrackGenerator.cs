@@ -127,6 +127,7 @@ namespace TrackGenerator
 				seed = goodSeeds.Shuffle().First();
 				// SetSeed reseeds rand, and the generation then runs with useSeed true.
 				SetSeed(goodSeeds.Shuffle().First());
+				useSeed = true;
 				GenerateWhileNotGood(true);
 			}
 			else GenerateWhileNotGood(useSeed);
@@ -297,7 +298,7 @@ namespace TrackGenerator
 
 		private void SpawnCubesAlongLines(List<Line> lines, GameObject parent)
 		{
-			// Distinct drops the repeated entries that RemoveNotConnectedLines adds once per pass.
+			// Distinct drops any line that is listed twice.
 			lines = lines.Distinct().ToList();
 			lines.ForEach((line) =>
 			{
@@ -412,6 +413,8 @@ namespace TrackGenerator
 			//removes not connected lines 10 Times
 			for (int i = 0; i < 10; i++)
 			{
+				// Only the last pass's connected lines are kept.
+				remain.Clear();
 				foreach (Line line in linesA)
 				{
 					// Ends closer than 0.05 count as connected.
@@ -552,9 +555,9 @@ namespace TrackGenerator
 				seed = usedSeed;
 			}
 
-			// Points always come from the shared rand; with useSeed this is the generator that
-			// SetSeed reseeded, so the same seed yields the same points.
-			Random rand = this.rand;
+			// Points come from a generator seeded with usedSeed, so the same seed yields the same
+			// points.
+			Random rand = new Random(usedSeed);
 
 			var alreadyGeneratedUnusedCords = new HashSet<(int x, int y)>();
 			for (int i = 0; i < nodes; i++)
