@@ -63,6 +63,13 @@ public static class Program
         Say("the Finished button");
         scene.ui.Finished();
         Drive(1, FollowTrack);
+        Say("Escape twice on the finished screen");
+        for (int i = 0; i < 2; i++)
+        {
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.Frame(1 / 60f);
+        }
+        ShowScreen();
         Say("the Restart button");
         scene.ui.Restart();
         nextCorner.Clear();

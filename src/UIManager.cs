@@ -43,7 +43,8 @@ public class UIManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        // The finished screen keeps the round frozen and muted, so Escape does nothing there.
+        if (Input.GetKeyDown(KeyCode.Escape) && !finishedPanel.activeSelf)
         {
             if (!escapePanelIsActive)
             {

@@ -50,6 +50,12 @@ public class ScreenTests
         Assert.Equal((0f, -80f), (Time.timeScale, Volume(play)));
         Assert.Equal(new[] { "Player 1: 0", "Player 2: 500" },
             play.scene.playerScores.Where(text => text.gameObject.activeInHierarchy).Select(text => text.text));
+        for (int i = 0; i < 2; i++)
+        {
+            EngineHost.PressKey(KeyCode.Escape);
+            play.Frames(1);
+        }
+        Assert.Equal((false, 0f, -80f), (play.scene.escapePanel.activeSelf, Time.timeScale, Volume(play)));
 
         var oldObjects = play.Opponents.Select(car => car.gameObject).Concat(play.Players.Select(car => car.gameObject))
             .Append(GameObject.FindGameObjectWithTag(Constants.Tags.track)).Append(play.scene.environment.EnvObject).ToList();
