@@ -1,4 +1,5 @@
 using Cinemachine;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -16,14 +17,22 @@ public class CamFocus : MonoBehaviour
 
     private List<GameObject> cars = new List<GameObject>();
 
+    private EventHandler<DestroyEvent> onDestroyEvent;
+
     // Start is called before the first frame update
     void Start()
     {
         // Tracked cars are dropped on a DestroyEvent, so no destroyed objects are followed.
-        Eventbus.Instance.Suscribe<DestroyEvent>((sender, e) =>
+        onDestroyEvent = (sender, e) =>
         {
             ClearCars();
-        });
+        };
+        Eventbus.Instance.Suscribe(onDestroyEvent);
+    }
+
+    private void OnDestroy()
+    {
+        Eventbus.Instance.Unsuscribe(onDestroyEvent);
     }
 
     // Update is called once per frame

@@ -21,6 +21,8 @@ public class Detector : MonoBehaviour
     private readonly Dictionary<String, List<Action>> beginSpecificDriftCallback = new Dictionary<string, List<Action>>();
     
     private readonly Dictionary<String, List<Action>> endSpecificDriftCallback = new Dictionary<string, List<Action>>();
+
+    private EventHandler<DestroyEvent> onDestroyEvent;
     
 
     /// <summary>
@@ -57,7 +59,13 @@ public class Detector : MonoBehaviour
     public void Start()
     {
         // A destroy event also drops every registered callback, so listeners must register again.
-        Eventbus.Instance.Suscribe<DestroyEvent>((sender, e) => { ClearAll(); });
+        onDestroyEvent = (sender, e) => { ClearAll(); };
+        Eventbus.Instance.Suscribe(onDestroyEvent);
+    }
+
+    private void OnDestroy()
+    {
+        Eventbus.Instance.Unsuscribe(onDestroyEvent);
     }
 
     
@@ -103,9 +111,8 @@ public class Detector : MonoBehaviour
         hitsThisFrame.Clear();
         float angleIncrement = (360f / rays);
  
-        // Using <= 360 casts the 0 and 360 degree rays twice, so a forward hit is recorded twice.
-        // With 12 rays the step is 30 degrees.
-        for (float angle = 0; angle <= 360; angle += angleIncrement)
+        // Stopping below 360 casts the forward ray once. With 12 rays the step is 30 degrees.
+        for (float angle = 0; angle < 360; angle += angleIncrement)
         {
             Vector3 forwardDirection = transform.forward.normalized;
             Vector3 normalizedDirection = Quaternion.Euler(0, angle, 0) * forwardDirection.normalized;

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
@@ -15,6 +16,9 @@ public class DropObstacleBehavior : MonoBehaviour
     private float lastSpawnTime;
 
     private EnvironmentManager envManager;
+
+    private EventHandler<PlayerSpawnedEvent> spawn;
+    private EventHandler<DestroyEvent> destroy;
     /// <summary>
     /// Must run before FixedUpdate, which reads players.
     /// </summary>
@@ -24,9 +28,17 @@ public class DropObstacleBehavior : MonoBehaviour
 
         players = new List<GameObject>();
         body = this.GetComponent<Rigidbody>();
-        Eventbus.Instance.Suscribe<PlayerSpawnedEvent>((sender, e) => { players.Add(e.GetPlayer); });
+        spawn = (sender, e) => { players.Add(e.GetPlayer); };
         // Any DestroyEvent forgets every tracked player until new spawn events arrive.
-        Eventbus.Instance.Suscribe<DestroyEvent>((sender, e) => { players.Clear(); });
+        destroy = (sender, e) => { players.Clear(); };
+        Eventbus.Instance.Suscribe(spawn);
+        Eventbus.Instance.Suscribe(destroy);
+    }
+
+    private void OnDestroy()
+    {
+        Eventbus.Instance.Unsuscribe(spawn);
+        Eventbus.Instance.Unsuscribe(destroy);
     }
 
     private void FixedUpdate()
