@@ -8,6 +8,7 @@ public class SoundManager : MonoBehaviour
     private List<SoundData> sounds;
     private Dictionary<System.Type, AudioClip> soundMap;
     private AudioSource source;
+    private EventHandler<MultiplierIncreasedEvent> onMultiplierIncreased;
 
     // Start is called before the first frame update
     void Start()
@@ -22,11 +23,17 @@ public class SoundManager : MonoBehaviour
             soundMap.Add(System.Type.GetType(sound.type), sound.clip);
         }
 
-        Eventbus.Instance.Suscribe<MultiplierIncreasedEvent>((sender, @event) =>
+        onMultiplierIncreased = (sender, @event) =>
         {
             // Throws if no sound was configured for MultiplierIncreasedEvent.
             source.PlayOneShot(soundMap[typeof(MultiplierIncreasedEvent)]);
-        });
+        };
+        Eventbus.Instance.Suscribe(onMultiplierIncreased);
+    }
+
+    private void OnDestroy()
+    {
+        Eventbus.Instance.Unsuscribe(onMultiplierIncreased);
     }
 
     // Update is called once per frame

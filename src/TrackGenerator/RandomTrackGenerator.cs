@@ -64,6 +64,7 @@ namespace TrackGenerator
 
 		private GameObject track;
 		private System.Random rand;
+		private EventHandler<StartRequestedEvent> onStartRequested;
 		public int GridWidth { get => gridWidth; }
 		public int GridHeight { get => gridHeight; }
 		/// <summary>
@@ -75,7 +76,7 @@ namespace TrackGenerator
 		{
 			rand = new System.Random();
 			print("GOODIES:START RANDTRACK");
-			Eventbus.Instance.Suscribe<StartRequestedEvent>(
+			onStartRequested =
 				(s, @event) =>
 				{
 					if (!string.IsNullOrEmpty(@event.Seed))
@@ -91,7 +92,13 @@ namespace TrackGenerator
 						useSeed = false;
 						print("SEED: " + @event.Seed);
 					}
-				});
+				};
+			Eventbus.Instance.Suscribe(onStartRequested);
+		}
+
+		private void OnDestroy()
+		{
+			Eventbus.Instance.Unsuscribe(onStartRequested);
 		}
 
 		public List<Line> GetHull()
