@@ -11,12 +11,10 @@ namespace TrackGenerator
         {
             int dx = t1.x - t2.x;
             int dz = t1.z - t2.z;
-            int dx2 = dx * dx;
-            dz *= dz;
 
             // Squares are compared so no square root is needed; e.g. (0,0) and (3,4) give 25 < 36
             // when eps is 6.
-            return dx2 + dz < eps * eps;
+            return dx * dx + dz * dz < eps * eps;
         }
 
         /// <summary>

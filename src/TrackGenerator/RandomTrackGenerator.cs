@@ -60,7 +60,7 @@ namespace TrackGenerator
 		/// <summary>
 		/// Preset seeds from which one is picked when GenerateNewPath is called with usedGoodSeeds.
 		/// </summary>
-		private List<int> goodSeeds = new() { 2712, ("asdfg").GetHashCode(), ("qwertz").GetHashCode(), ("yxcv").GetHashCode(), ("rewq").GetHashCode(), ("fdsa").GetHashCode(), ("msaa").GetHashCode(), ("fxaa").GetHashCode(), ("dlaa").GetHashCode(), ("smaa").GetHashCode(), ("sgssaa").GetHashCode(), ("ogssaa").GetHashCode(), ("txaa").GetHashCode(), ("mlaa").GetHashCode(), ("dlss").GetHashCode(), ("eqaa").GetHashCode(), ("cmaa").GetHashCode(), ("csaa").GetHashCode() };
+		private List<int> goodSeeds = new() { 2712, "asdfg".GetHashCode(), "qwertz".GetHashCode(), "yxcv".GetHashCode(), "rewq".GetHashCode(), "fdsa".GetHashCode(), "msaa".GetHashCode(), "fxaa".GetHashCode(), "dlaa".GetHashCode(), "smaa".GetHashCode(), "sgssaa".GetHashCode(), "ogssaa".GetHashCode(), "txaa".GetHashCode(), "mlaa".GetHashCode(), "dlss".GetHashCode(), "eqaa".GetHashCode(), "cmaa".GetHashCode(), "csaa".GetHashCode() };
 
 		private GameObject track;
 		private System.Random rand;
@@ -148,9 +148,9 @@ namespace TrackGenerator
 		/// </summary>
 		private void GenerateWhileNotGood(bool useSeed)
 		{
-			bool track = DoActualGeneratePath(useSeed);
-			while (!track)
-				track = DoActualGeneratePath(false);
+			bool generated = DoActualGeneratePath(useSeed);
+			while (!generated)
+				generated = DoActualGeneratePath(false);
 		}
 
 		private bool DoActualGeneratePath(bool useSeed)
@@ -526,18 +526,18 @@ namespace TrackGenerator
 			{
 				// Each hull segment is offset by trackWidth along its normal to either side. With
 				// trackWidth 8 the two borders lie 16 apart.
-				Vector2 from = line.Last() - line.First();
+				Vector2 dir = line.Last() - line.First();
 
-				Vector2 normal = from.GetNormal();
+				Vector2 normal = dir.GetNormal();
 				normal.Normalize();
 				normal *= trackWidth;
 
-				Line firstOut = new Line(((line.First().Pos + normal)).ToNode(), ((line.Last().Pos + normal)).ToNode());
+				Line firstOut = new Line((line.First().Pos + normal).ToNode(), (line.Last().Pos + normal).ToNode());
 				firstOutLines.Add(firstOut);
 
 				normal = -normal;
 
-				Line secOut = new Line(((line.First().Pos + normal)).ToNode(), ((line.Last().Pos + normal)).ToNode());
+				Line secOut = new Line((line.First().Pos + normal).ToNode(), (line.Last().Pos + normal).ToNode());
 				secOutLines.Add(secOut);
 			});
 
@@ -653,23 +653,23 @@ namespace TrackGenerator
 			{
 				possibleLines = lines.Where(line => line != cur && line.Last().Pos.AbsDistanceTo(start) < 0.1f).ToList();
 
-				var except = possibleLines.FirstOrDefault();
-				except?.SwapStartEnd();
-				return except;
+				var reversedLine = possibleLines.FirstOrDefault();
+				reversedLine?.SwapStartEnd();
+				return reversedLine;
 			}
 
 			return possibleLines.FirstOrDefault();
 		}
 		private List<Line> FixOutLines(List<Line> outLines)
 		{
-			List<Line> fixedOutlines = new List<Line>() { };
+			List<Line> fixedOutlines = new List<Line>();
 			// Each line is paired with the next one. A crossing trims both lines to the crossing
 			// point. A gap gets a bridging line from the end of the current line to the start of
 			// the next.
 			for (int i = 0; i < outLines.Count - 1; i++)
 			{
 				Line curr = outLines[i];
-				Line other = outLines[(i + 1)];
+				Line other = outLines[i + 1];
 
 				if (LineIntersectionFunctions.LineSegmentsIntersection(curr, other, out Vector2 intersection))
 				{
@@ -679,9 +679,9 @@ namespace TrackGenerator
 				else
 				{
 					//no intersection at all: bridge the gap between the line ends
-					Node middle1 = curr.Last();
-					Node middle = other.First();
-					var missingLine = new Line(middle1, middle);
+					Node gapStart = curr.Last();
+					Node gapEnd = other.First();
+					var missingLine = new Line(gapStart, gapEnd);
 					fixedOutlines.Add(missingLine);
 				}
 
@@ -697,9 +697,9 @@ namespace TrackGenerator
 			else
 			{
 				//no intersection at all: bridge the gap between the line ends
-				Node middle1 = outLines.First().First();
-				Node middle = outLines.Last().Last();
-				var missingLine = new Line(middle1, middle);
+				Node gapStart = outLines.First().First();
+				Node gapEnd = outLines.Last().Last();
+				var missingLine = new Line(gapStart, gapEnd);
 				fixedOutlines.Add(missingLine);
 			}
 
@@ -743,7 +743,7 @@ namespace TrackGenerator
 				return null;
 			}
 			alreadyGenerated.Add(coordinates);
-			return (coordinates);
+			return coordinates;
 		}
 
 	}

@@ -90,7 +90,7 @@ namespace TrackGenerator.HullGenerator
         public Vector2 GetMidPoint()
         {
             Vector2 zeroVector = new Vector2(0, 0);
-            Vector2 temp = this.Select((Node node) => node.Pos).Aggregate(zeroVector, (Vector2 vec1, Vector2 vec2) => vec1 + vec2);
+            Vector2 temp = this.Select(node => node.Pos).Aggregate(zeroVector, (vec1, vec2) => vec1 + vec2);
 
             // Halving the sum relies on the line always holding exactly two nodes.
             return new Vector2(temp.x / 2, temp.y / 2);
