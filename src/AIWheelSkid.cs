@@ -6,20 +6,20 @@ public class AIWheelSkid : MonoBehaviour
     private float intensityModifier = 1.5f;
 
     private Skidmarks skidMarkController;
-    private AICarBehavior playerCar;
+    private AICarBehavior aiCar;
 
     private int lastSkidId = -1;
 
     void Start()
     {
         skidMarkController = GameObject.FindObjectOfType<Skidmarks>();
-        playerCar = GetComponentInParent<AICarBehavior>();
+        aiCar = GetComponentInParent<AICarBehavior>();
     }
 
     private void LateUpdate()
     {
         // Only the slip's magnitude matters. Negative values are flipped.
-        float intensity = playerCar.sideSlipAmount;
+        float intensity = aiCar.sideSlipAmount;
 
         if (intensity < 0)
         {

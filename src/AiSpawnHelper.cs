@@ -272,21 +272,16 @@ public class AiSpawnHelper
 
             if (Vector3.Angle(dirToOld, dirToNew) < 60)
             {
-                var dirToOldOrg = (path[i - 1] - path[i]).normalized;
-                var dirToNewOrg = (path[i + 1] - path[i]).normalized;
+                var halvedDir = (dirToOld + dirToNew).normalized;
 
-                var halvedDir = (dirToOldOrg + dirToNewOrg).normalized;
+                var movedPoint = path[i] + halvedDir * MIN_DISTANCE;
 
-                var newPoint = halvedDir * MIN_DISTANCE;
-
-                var newDir = path[i] + newPoint;
-
-                var dirToOld2 = (path[i - 1] - newDir).normalized;
-                var dirToNew2 = (path[i + 1] - newDir).normalized;
+                var dirToOld2 = (path[i - 1] - movedPoint).normalized;
+                var dirToNew2 = (path[i + 1] - movedPoint).normalized;
 
                 if (Vector3.Angle(dirToOld2, dirToNew2) > MIN_DISTANCE)
                 {
-                    temp.Add(path[i] + newPoint);
+                    temp.Add(movedPoint);
                 }
             }
             else

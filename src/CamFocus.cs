@@ -69,17 +69,17 @@ public class CamFocus : MonoBehaviour
 
             cam.m_Lens.FieldOfView = Mathf.Lerp(60, 70, lerp);
 
-            var offset = new Vector3(0, 97.6f, -150);
-            var offset2 = new Vector3(0, 25, -35);
+            var farOffset = new Vector3(0, 97.6f, -150);
+            var nearOffset = new Vector3(0, 25, -35);
 
-            var x = Mathf.Lerp(44, 50, lerp);
+            var pitch = Mathf.Lerp(44, 50, lerp);
 
-            cam.transform.rotation = Quaternion.Euler(x, 0, 0);
+            cam.transform.rotation = Quaternion.Euler(pitch, 0, 0);
 
             var comp = cam.GetCinemachineComponent(CinemachineCore.Stage.Body);
             if (comp is CinemachineTransposer)
             {
-                (comp as CinemachineTransposer).m_FollowOffset = new Vector3(0, Mathf.Lerp(offset2.y, offset.y, lerp), Mathf.Lerp(offset2.z, offset.z, lerp));
+                (comp as CinemachineTransposer).m_FollowOffset = new Vector3(0, Mathf.Lerp(nearOffset.y, farOffset.y, lerp), Mathf.Lerp(nearOffset.z, farOffset.z, lerp));
             }
         }
     }

@@ -68,10 +68,10 @@ public class Difficulty
 
     private void validate()
     {
-        if (!map.All(pair => pair.Value.Count == 5))
+        if (!map.All(pair => pair.Value.Count == maxDifficulty))
         {
             Debug.LogError("not all Enums have exact 5 Difficulty values associated");
-            throw new ArgumentException("not all Enums have exact 5 Difficulty values associated"); ;
+            throw new ArgumentException("not all Enums have exact 5 Difficulty values associated");
         }
 
         // Unmapped enum values only warn here, but asking for one later still throws in

@@ -128,11 +128,9 @@ public class Score : MonoBehaviour
             currentScore += ((int)(5f * Time.deltaTime * 100)) * multiplier;
         }
 
-        CarBehavior carBehavior = GetComponent<CarBehavior>();
-        
         var carTextCanvas = textInstance.GetComponent<Text>();
         carTextCanvas.text = currentScore + "\n" + multiplier;
-        ColorUtility.TryParseHtmlString(playerColourMap[carBehavior.GetPlayerNumber()], out Color textColourFromSetting);
+        ColorUtility.TryParseHtmlString(playerColourMap[car.GetPlayerNumber()], out Color textColourFromSetting);
         carTextCanvas.color = textColourFromSetting;
 
         // The text follows the car's screen position, shifted 30 pixels up.
